@@ -15,8 +15,8 @@ namespace Ixneren.Twitter.WPF
     public class StatusConverter : IValueConverter
     {
         /// <summary>
-        /// Order matters: FindStringEnd takes the first marker in this list found anywhere after
-        /// the link start, not the nearest one.
+        /// FindStringEnd takes the nearest of these markers after the link start, whatever their
+        /// order here.
         /// </summary>
         private string[] linkEndMarkers = new string[] { " ", ". ", ",", ": ", "!", "@ " };
 
@@ -112,10 +112,12 @@ namespace Ixneren.Twitter.WPF
             int linkEnd = -1;
             for (int i = 0; i < linkEndMarkers.Length; i++)
             {
-                linkEnd = text.IndexOf(linkEndMarkers[i], start);
-                if (linkEnd > 0)
+                // Searching from after the link's first character keeps every link at least one
+                // character long.
+                int markerPosition = text.IndexOf(linkEndMarkers[i], start + 1);
+                if (markerPosition > 0 && (linkEnd < 0 || markerPosition < linkEnd))
                 {
-                    break;
+                    linkEnd = markerPosition;
                 }
             }
             return linkEnd;
