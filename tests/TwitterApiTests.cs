@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Xml.Linq;
-using Ixneren.Twitter.WPF.App;
 using Ixneren.Twitter.WPF.App.Properties;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
