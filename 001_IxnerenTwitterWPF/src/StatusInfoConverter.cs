@@ -6,7 +6,8 @@ using System.Windows.Documents;
 namespace Ixneren.Twitter.WPF
 {
    /// <summary>
-   /// Turns an author string into a one-item list holding a profile hyperlink, for a RichTextBlock.
+   /// Turns an author string into a one-item list holding a profile hyperlink, for a RichTextBlock;
+   /// null gives an empty list.
    /// </summary>
    public class StatusInfoConverter : IValueConverter
     {
@@ -16,6 +17,10 @@ namespace Ixneren.Twitter.WPF
         {
             List<Inline> inlines = new List<Inline>();
             string username = value as string;
+            if (username == null)
+            {
+                return inlines;
+            }
             int i = username.IndexOf(' ');
             if (i > 0)
             {

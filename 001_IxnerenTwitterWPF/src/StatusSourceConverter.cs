@@ -37,7 +37,7 @@ namespace Ixneren.Twitter.WPF
                     }
                     if (startHrefPosition > 0)
                     {
-                        linkValue = sourceValue.Substring(startHrefPosition, sourceValue.LastIndexOf('"') - startHrefPosition);
+                        linkValue = sourceValue.Substring(startHrefPosition, sourceValue.IndexOf('"', startHrefPosition) - startHrefPosition);
                     }
                     //a valid link
                     if (Uri.IsWellFormedUriString(linkValue, UriKind.Absolute))

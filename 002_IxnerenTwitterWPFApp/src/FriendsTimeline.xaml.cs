@@ -57,6 +57,14 @@ namespace Ixneren.Twitter.WPF.App
             Load();
         }
 
+        /// <summary>
+        /// A panel taken out of the window stops refreshing; Loaded starts it again.
+        /// </summary>
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            timer.Stop();
+        }
+
         private void Load()
         {
             Action a = delegate()

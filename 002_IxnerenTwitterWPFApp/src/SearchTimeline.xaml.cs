@@ -64,6 +64,14 @@ namespace Ixneren.Twitter.WPF.App
         }
 
         /// <summary>
+        /// A panel taken out of the window stops refreshing; Loaded starts it again.
+        /// </summary>
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            timer.Stop();
+        }
+
+        /// <summary>
         /// The fetch is queued on this control's Dispatcher, so Loaded returns first;
         /// GetSearchResults itself still runs on the UI thread.
         /// </summary>

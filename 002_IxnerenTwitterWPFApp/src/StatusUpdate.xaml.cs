@@ -49,9 +49,10 @@ namespace Ixneren.Twitter.WPF.App
                 {
                     this.Twitter.UpdateStatus(txtTweet.Text, ReplyToStatus);
 
-                    // The box is cleared only when UpdateStatus returns without throwing, so a
-                    // failed send keeps the text for another try.
+                    // The box and the reply target are cleared only when UpdateStatus returns
+                    // without throwing, so a failed send keeps both for another try.
                     txtTweet.Text = String.Empty;
+                    ReplyToStatus = null;
                 }
                 catch (Exception e)
                 {
