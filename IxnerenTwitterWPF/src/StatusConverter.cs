@@ -174,7 +174,7 @@ namespace Ixneren.Twitter.WPF
     /// </summary>
     public class RichTextBlock : TextBlock
     {
-        public static DependencyProperty InlineProperty;
+        public static DependencyProperty RichTextProperty;
 
         static RichTextBlock()
         {
@@ -182,18 +182,18 @@ namespace Ixneren.Twitter.WPF
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(RichTextBlock),
                 new FrameworkPropertyMetadata(typeof(RichTextBlock)));
             // Registered as "RichText" to match the CLR property used by XAML bindings.
-            InlineProperty = DependencyProperty.Register("RichText", typeof(List<Inline>),
-                typeof(RichTextBlock), new PropertyMetadata(null, OnInlineChanged));
+            RichTextProperty = DependencyProperty.Register("RichText", typeof(List<Inline>),
+                typeof(RichTextBlock), new PropertyMetadata(null, OnRichTextChanged));
 
         }
 
         public List<Inline> RichText
         {
-            get { return (List<Inline>)GetValue(InlineProperty); }
-            set { SetValue(InlineProperty, value); }
+            get { return (List<Inline>)GetValue(RichTextProperty); }
+            set { SetValue(RichTextProperty, value); }
         }
 
-        public static void OnInlineChanged(DependencyObject sender,
+        public static void OnRichTextChanged(DependencyObject sender,
             DependencyPropertyChangedEventArgs e)
         {
             if (e.NewValue == e.OldValue) return;
