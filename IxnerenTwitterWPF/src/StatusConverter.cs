@@ -68,7 +68,7 @@ namespace Ixneren.Twitter.WPF
                                 if (isProfileLink)
                                 {
                                     var url = "http://www.twitter.com/" + linkText.Substring(1);
-                                    link.NavigateUri = new Uri("http://www.twitter.com/" + linkText.Substring(1), UriKind.Absolute);
+                                    link.NavigateUri = new Uri(url, UriKind.Absolute);
                                     link.Command = TwitterCommands.ShowUrl;
                                     link.CommandParameter = url;
                                 }

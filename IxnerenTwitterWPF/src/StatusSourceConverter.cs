@@ -23,8 +23,8 @@ namespace Ixneren.Twitter.WPF
                     //find starting of link text
                     int startLinkPosition = sourceValue.IndexOf('>') + 1;
                     //find starting of link
-                    string hrefWithLengthPrefix = "href=\"";
-                    int startHrefPosition = sourceValue.IndexOf(hrefWithLengthPrefix) + hrefWithLengthPrefix.Length;
+                    string hrefPrefix = "href=\"";
+                    int startHrefPosition = sourceValue.IndexOf(hrefPrefix) + hrefPrefix.Length;
                     string linkText = null;
                     string linkValue = null;
                     // With no '>', IndexOf returns -1 and the start becomes 0, so the text is
