@@ -138,7 +138,7 @@ namespace Ixneren.Twitter.WPF.App
         private void AddFriendsTimeline(String title, int index, TimelineMode mode)
         {
             FriendsTimeline ft = new FriendsTimeline();
-            ft.CloseRequested += new CloseRequestedDelegate(ft_CloseRequested);
+            ft.CloseRequested += new CloseRequestedDelegate(panel_CloseRequested);
             ft.Twitter = new TwitterApi(Username, Password);
             ft.Mode = mode;
             ft.PanelTitle = title;
@@ -152,7 +152,7 @@ namespace Ixneren.Twitter.WPF.App
             }
         }
 
-        void ft_CloseRequested(ITimelinePanel panel)
+        void panel_CloseRequested(ITimelinePanel panel)
         {
             // Panels are matched by title. Search titles always begin with "Search: ", so they
             // never equal these two.
@@ -183,12 +183,12 @@ namespace Ixneren.Twitter.WPF.App
 
         private void AddSearchTimeline(String query)
         {
-            SearchTimeline ft = new SearchTimeline();
-            ft.CloseRequested += new CloseRequestedDelegate(ft_CloseRequested);
-            ft.PanelTitle = "Search: " + query;
-            ft.Twitter = new TwitterApi(Username, Password);
-            ft.Query = query;
-            Main.Children.Add(ft);
+            SearchTimeline st = new SearchTimeline();
+            st.CloseRequested += new CloseRequestedDelegate(panel_CloseRequested);
+            st.PanelTitle = "Search: " + query;
+            st.Twitter = new TwitterApi(Username, Password);
+            st.Query = query;
+            Main.Children.Add(st);
         }
 
         private void btnTweet_Click(object sender, RoutedEventArgs e)
